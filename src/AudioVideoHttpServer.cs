@@ -383,6 +383,10 @@ namespace RenroVik
     }
 }
 
+public delegate void BeforeStartWritingFileHandler(object sender, BeforeStartWritingFileHandlerEventArgs e);
+
+public delegate void WritingFileCompletedEventHandler(object sender, WritingFileCompletedEventArgs e);
+
 /// <summary>
 /// Raised once per started transfer, with the same ID as the matching start event.
 /// </summary>

@@ -6,6 +6,8 @@ using XSystem.Core;
 
 namespace RenroVik {
 
+    public delegate Stream GetOutputStreamDelegate(string fileName, long length);
+
     public class FileDownloader {
 
         /// <summary>

@@ -83,6 +83,11 @@ namespace RenroVik
 
 		public partial class PathPartInfoDictionary : Dictionary<string, PathPartInfo>
 		{
+			public PathPartInfoDictionary(PathPartInfo parent)
+			{
+				this.Parent = parent;
+			}
+
 			public PathPartInfo Parent
 			{
 				get;

@@ -8,16 +8,14 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using XSystem.Core;
-using XSystem.Text;
 using XSystem.Skin;
 using RenroVik.Localization.Logger;
-using XSystem.Security.Cryptography;
 using System.Text;
 using System.Net.Sockets;
-using XSystem.IO.Tools;
 using System.Runtime.CompilerServices;
 using ICSharpCode.SharpZipLib.Zip;
 using System.Threading;
+using BorderStyle = System.Windows.Forms.BorderStyle;
 
 namespace RenroVik
 {
@@ -551,6 +549,11 @@ namespace RenroVik
                 CoreTools.WriteError(ex);
             }
             return null;
+        }
+
+        [ComImport, Guid("00021401-0000-0000-C000-000000000046")]
+        class ShellLink
+        {
         }
 
         [ComImport, Guid("0000010c-0000-0000-c000-000000000046"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]

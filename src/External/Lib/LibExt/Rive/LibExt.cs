@@ -4,6 +4,16 @@ using System.Text;
 
 namespace External.Lib.LibExt.Rive
 {
+    [Flags]
+    public enum Option
+    {
+        None = 0,
+        RemoveEmptyEntries = 1,
+        HonorEscapes = 2,
+        HonorQuotes = 4,
+        HonorApostrophes = 8
+    }
+
     /// <summary>
     /// Provides functionality similar to Microsoft's String.Split method but with a few differences:
     /// 
