@@ -140,7 +140,6 @@ namespace RenroVik
             this.time_col.AspectGetter = (object obj) => ((LoggingList.LogEntry)obj).Time.ToString("G");
             this.message_col.AspectGetter = (object obj) => ((LoggingList.LogEntry)obj).Message;
             this.filterListViewControl1.ListView = this.log_LV;
-            this.log_LV.SetObjects(LoggingList.ToArray());
             LoggingList.Changed += new EventHandler(this.LoggingList_Changed);
 
             if (Utils.GetStartupType() == StartupTypes.Minimized)
@@ -178,8 +177,12 @@ namespace RenroVik
             LoggingList.AppendLog(string.Format("Stream {0} {1}", e.RandomUniqueID, e.WasFinished ? "completed" : "ended before the end of the file"));
         }
 
+        /// <summary>
+        /// Entries added before the window had a handle are listed here.
+        /// </summary>
         private void Main_Shown(object sender, EventArgs e)
         {
+            this.log_LV.SetObjects(LoggingList.ToArray());
             if (!Settings.Default.HasShownFirstTimeMessage)
             {
                 Settings.Default.HasShownFirstTimeMessage = true;
