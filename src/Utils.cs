@@ -81,7 +81,16 @@ namespace RenroVik
         static string FindExecutable(string path)
         {
             System.Text.StringBuilder sb = new System.Text.StringBuilder(1024);
-            long retVal = FindExecutable(path, string.Empty, sb);
+            long retVal = 0;
+            try
+            {
+                retVal = FindExecutable(path, string.Empty, sb);
+            }
+            catch (TypeLoadException)
+            {
+                // Without shell32 (not Windows) the call cannot be made: retVal stays 0, an error
+                // code.
+            }
             // FindExecutable reports failure with values of 32 or less. An empty result makes
             // GetProgramInfo return null.
             if (retVal < (long)32)//it's an error code
@@ -421,35 +430,35 @@ namespace RenroVik
             // it, ".mp" would match ".mp4;". A name with no extension becomes ";" and matches
             // nothing.
             string extension = Path.GetExtension(pathOrName).ToLower() + ";";
-            return IMAGES_EXTENSIONS.Contains(extension);
+            return extension != ";" && IMAGES_EXTENSIONS.Contains(extension);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static bool IsVideo(string pathOrName)
         {
             string extension = Path.GetExtension(pathOrName).ToLower() + ";";
-            return VIDEOS_EXTENSIONS.Contains(extension);
+            return extension != ";" && VIDEOS_EXTENSIONS.Contains(extension);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static bool IsAudio(string pathOrName)
         {
             string extension = Path.GetExtension(pathOrName).ToLower() + ";";
-            return AUDIOS_EXTENSIONS.Contains(extension);
+            return extension != ";" && AUDIOS_EXTENSIONS.Contains(extension);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static bool IsSubtitle(string pathOrName)
         {
             string extension = Path.GetExtension(pathOrName).ToLower() + ";";
-            return SUBTITLES_EXTENSIONS.Contains(extension);
+            return extension != ";" && SUBTITLES_EXTENSIONS.Contains(extension);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static bool CanStream(string pathOrName)
         {
             string extension = Path.GetExtension(pathOrName).ToLower() + ";";
-            return VIDEOS_EXTENSIONS.Contains(extension) || AUDIOS_EXTENSIONS.Contains(extension) || SUBTITLES_EXTENSIONS.Contains(extension) || IMAGES_EXTENSIONS.Contains(extension);
+            return extension != ";" && (VIDEOS_EXTENSIONS.Contains(extension) || AUDIOS_EXTENSIONS.Contains(extension) || SUBTITLES_EXTENSIONS.Contains(extension) || IMAGES_EXTENSIONS.Contains(extension));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
