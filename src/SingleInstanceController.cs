@@ -44,9 +44,12 @@ namespace RenroVik
                     // Connection setup is asked for only on a normal or default start.
                     if ((StartupTypes.Normal == startupType) || (default(StartupTypes) == startupType))
                     {
-                        if (DialogResult.OK != new ConnectionMain().ShowDialog())
+                        using (ConnectionMain connection = new ConnectionMain())
                         {
-                            flag = true;
+                            if (DialogResult.OK != connection.ShowDialog())
+                            {
+                                flag = true;
+                            }
                         }
                     }
                 }
