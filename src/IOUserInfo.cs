@@ -352,8 +352,8 @@ namespace RenroVik
 
 		/// <summary>
 		/// Rebuilds the tree from scratch. Blank lines are skipped and shared prefixes merge into
-		/// one branch. A deeper entry turns a shorter one into an inner node, so C:\A together with
-		/// C:\A\B allows only C:\A\B.
+		/// one branch. A listed folder stays a leaf that covers its whole subtree, so C:\A together
+		/// with C:\A\B lists only C:\A, whichever line comes first.
 		/// </summary>
 		public static void FillPathParts(string[] paths, PathPartInfoDictionary container)
 		{
@@ -365,10 +365,19 @@ namespace RenroVik
 				{
 					string[] pathParts = path.Split(delims, StringSplitOptions.RemoveEmptyEntries);
 					PathPartInfoDictionary petitDict = container;
+					PathPartInfo info = null;
 					foreach (var pathPart in pathParts)
 					{
-						petitDict = petitDict.GetOrAddPartInfo(pathPart).Parts;
+						info = petitDict.GetPartInfo(pathPart);
+						// A line inside a folder listed before it adds nothing.
+						if (info != null && info.Parts.Count == 0)
+							break;
+						info = petitDict.GetOrAddPartInfo(pathPart);
+						petitDict = info.Parts;
 					}
+					// The listed folder drops the lines inside it that came before.
+					if (info != null)
+						info.Parts.Clear();
 				}
 			}
 		}

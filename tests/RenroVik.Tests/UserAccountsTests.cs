@@ -150,20 +150,35 @@ namespace RenroVik.Tests
         }
 
         [Fact]
-        public void EmptyListsPlaceNoLimitAndDeeperEntriesNarrowShorterOnes()
+        public void EmptyListsPlaceNoLimitAndEachListedFolderCoversItsSubtree()
         {
             IOUserInfo user = new IOUserInfo("erin", "e", 383);
             Assert.True(user.CanSendThisFile("/etc/hostname"));
+            string data = Path.Combine(this.dir, "Data");
+            string song = Path.Combine(this.music, "song.mp3");
 
-            IOUserInfo.FillPathParts(new[] { this.music, "  ", Path.Combine(this.dir, "Data") }, user.WhiteParts);
-            Assert.True(user.CanSendThisFile(Path.Combine(this.music, "a.mp3")));
-            Assert.False(user.CanSendThisFile(Path.Combine(this.dir, "Data", "b.txt")));
-            Assert.False(user.CanSendThisFile("/etc/hostname"));
+            // A line inside a listed folder takes nothing from it, whichever comes first.
+            foreach (string[] lines in new[] { new[] { this.music, "  ", data }, new[] { data, this.music } })
+            {
+                IOUserInfo.FillPathParts(lines, user.WhiteParts);
+                Assert.True(user.CanSendThisFile(Path.Combine(data, "other.txt")));
+                Assert.True(user.CanSendThisFile(song));
+                Assert.False(user.CanSendThisFile("/etc/hostname"));
+            }
+            IOUserInfo.FillPathParts(new[] { this.music }, user.WhiteParts);
+            Assert.False(user.CanSendThisFile(Path.Combine(data, "other.txt")));
+            Assert.True(user.CanUseDirectoryContent(data));
 
             IOUserInfo.FillPathParts(new string[0], user.WhiteParts);
-            IOUserInfo.FillPathParts(new[] { this.music }, user.BackParts);
-            Assert.False(user.CanSendThisFile(Path.Combine(this.music, "a.mp3")));
-            Assert.True(user.CanUseDirectoryContent(Path.Combine(this.dir, "Data")));
+            foreach (string[] lines in new[] { new[] { this.music, this.privateMusic }, new[] { this.privateMusic, this.music } })
+            {
+                IOUserInfo.FillPathParts(lines, user.BackParts);
+                Assert.False(user.CanSendThisFile(song));
+                Assert.True(user.CanUseDirectoryContent(data));
+            }
+            IOUserInfo.FillPathParts(new[] { this.privateMusic }, user.BackParts);
+            Assert.True(user.CanSendThisFile(song));
+            Assert.False(user.CanSendThisFile(Path.Combine(this.privateMusic, "secret.mp3")));
         }
 
         [Fact]
