@@ -288,6 +288,9 @@ namespace RenroVik
                         else
                         {
                             resultCode = 416; // required range is beyond octet count
+                            // Nothing is sent, so the transfer is neither counted nor announced.
+                            p.WriteSuccess(XFile.GetMimeType(Path.GetExtension(filename)), resultCode, 0);
+                            return;
                         }
 
                         if (!this.IsRunning())

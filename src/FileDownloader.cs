@@ -65,9 +65,9 @@ namespace RenroVik {
                         string tFileNameID = "filename=";
                         int tFileNameStartPosIndex = cd.IndexOf(tFileNameID, StringComparison.OrdinalIgnoreCase);
                         if (tFileNameStartPosIndex >= 0) {
-                            // The name is taken as everything after "filename=", so any following
-                            // header parameters stay in it.
-                            fileName = cd.Substring(tFileNameStartPosIndex + tFileNameID.Length).Trim(new char[] { '\\' });
+                            // The name runs from "filename=" to the next parameter, without its
+                            // quotes.
+                            fileName = cd.Substring(tFileNameStartPosIndex + tFileNameID.Length).Split(';')[0].Trim().Trim(new char[] { '"' });
                         }
                     }
 

@@ -135,7 +135,7 @@ namespace RenroVik
                 FileStream fs = null;
                 try
                 {
-                    fs = new FileStream(filePath, FileMode.Open);
+                    fs = new FileStream(filePath, FileMode.Open, FileAccess.Read);
                     var img = (Bitmap)Image.FromStream(fs);
                     // Images already within the bounds are returned unscaled. Larger ones are
                     // scaled to fit inside the box, keeping their aspect ratio.

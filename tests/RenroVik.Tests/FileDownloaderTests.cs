@@ -16,7 +16,7 @@ namespace RenroVik.Tests
         private readonly string url;
 
         /// <summary>
-        /// Serves the data as song.mp3 at /song and 404 elsewhere.
+        /// Serves the data as "my song.mp3" at /song and 404 elsewhere.
         /// </summary>
         public FileDownloaderTests()
         {
@@ -41,7 +41,7 @@ namespace RenroVik.Tests
                                 response.StatusCode = 404;
                             else
                             {
-                                response.Headers["Content-Disposition"] = "attachment; filename=song.mp3";
+                                response.Headers["Content-Disposition"] = "attachment; filename=\"my song.mp3\"; size=" + this.data.Length;
                                 response.ContentLength64 = this.data.Length;
                                 response.OutputStream.Write(this.data, 0, this.data.Length);
                             }
@@ -71,7 +71,7 @@ namespace RenroVik.Tests
 
             Assert.True(new FileDownloader().ConnectAndDownloadURL(this.url + "song", (n, l) => { name = n; length = l; return output; }, bw));
 
-            Assert.Equal("song.mp3", name);
+            Assert.Equal("my song.mp3", name);
             Assert.Equal(this.data.Length, length);
             Assert.Equal(this.data, output.ToArray());
             Assert.False(output.CanWrite);

@@ -49,6 +49,8 @@ namespace RenroVik.Tests
             Assert.Equal(new[] { @"a\,b", "c" }, @"a\,b,c".Rive(Option.HonorEscapes, ','));
             Assert.Equal(new[] { "\"a,b\"", "c" }, "\"a,b\",c".Rive(Option.HonorQuotes, ','));
             Assert.Equal(new[] { "'a b'", "c" }, "'a b' c".Rive(Option.HonorApostrophes));
+            Assert.Equal(new[] { "say", @"""hi\""" }, @"say ""hi\""".Rive(Option.HonorQuotes | Option.HonorEscapes, ' '));
+            Assert.Equal(new[] { "say", @"'hi\'" }, @"say 'hi\'".Rive(Option.HonorApostrophes | Option.HonorEscapes, ' '));
             Assert.Empty("a,b".Rive(0, ','));
         }
 

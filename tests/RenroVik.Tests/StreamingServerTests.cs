@@ -93,12 +93,22 @@ namespace RenroVik.Tests
         }
 
         [Fact]
-        public void RangeStartsAtItsOffsetWithPartialContent()
+        public void RangeStartsAtItsOffsetAndPastTheEndGetsNoBody()
         {
             AudioVideoHttpServer server = new AudioVideoHttpServer("127.0.0.1", this.port);
+            int events = 0;
+            server.BeforeStartWritingFile += (s, e) => events++;
+            server.WritingFileCompleted += (s, e) => events++;
             server.Start();
             try
             {
+                Tuple<string, byte[]> past = Get(server.GetUrl("127.0.0.1", this.port, this.clip, Local), "bytes=" + this.data.Length + "-");
+                Assert.StartsWith("HTTP/1.0 416 ", past.Item1);
+                Assert.Contains("Content-Length: 0\r\n", past.Item1);
+                Assert.Empty(past.Item2);
+                Assert.Equal(0, events);
+                File.Open(this.clip, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Close();
+
                 Tuple<string, byte[]> response = Get(server.GetUrl("127.0.0.1", this.port, this.clip, Local), "bytes=100-");
                 Assert.StartsWith("HTTP/1.0 206 ", response.Item1);
                 Assert.Equal(this.data.Skip(100).ToArray(), response.Item2);

@@ -63,7 +63,9 @@ namespace RenroVik.Tests
         public void ThumbnailsFitTheBoxAndDimensionsAreZeroForNonImages()
         {
             string large = this.NewImage("large.jpg", 400, 200, ImageFormat.Jpeg);
-            Assert.Equal(new Size(32, 16), Utils.GetThumbnail(large, IconsSizes.Default).Size);
+            // Held open for reading, as while the streaming server sends it.
+            using (File.Open(large, FileMode.Open, FileAccess.Read, FileShare.Read))
+                Assert.Equal(new Size(32, 16), Utils.GetThumbnail(large, IconsSizes.Default).Size);
             Assert.Equal(new Size(20, 10), Utils.GetThumbnail(this.NewImage("small.jpg", 20, 10, ImageFormat.Jpeg), IconsSizes.Normal).Size);
             Assert.Equal(new Size(48, 24), Utils.GetThumbnail(this.NewImage("wide.png", 400, 200, ImageFormat.Png), IconsSizes.Large).Size);
             string text = this.NewFile("notes.txt", "not an image");

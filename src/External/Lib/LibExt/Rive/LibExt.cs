@@ -193,9 +193,12 @@ namespace External.Lib.LibExt.Rive
                                 // Honor Escapes
                                 if (honorescapes && currentchar == '\\') {
                                     currentstring.Append(currentchar);
-                                    // A backslash as the last character would make this read past
-                                    // the end of Subject.
                                     currentchar = Subject[q++];
+                                    // An escape pair that ends the input also ends the unclosed
+                                    // quote; its character is appended below.
+                                    if (q >= endindex) {
+                                        break;
+                                    }
                                 }
 
                                 // Stop at first double quote not preceded by an escape
@@ -217,6 +220,9 @@ namespace External.Lib.LibExt.Rive
                                 if (honorescapes && currentchar == '\\') {
                                     currentstring.Append(currentchar);
                                     currentchar = Subject[q++];
+                                    if (q >= endindex) {
+                                        break;
+                                    }
                                 }
 
                                 // Stop at first apostrophe not preceded by an escape
