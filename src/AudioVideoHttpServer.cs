@@ -309,8 +309,10 @@ namespace RenroVik
                                     clientPort,
                                     fullFilePath));
 
-                        // The MIME type comes from the requested name's extension.
-                        p.WriteSuccess(XFile.GetMimeType(Path.GetExtension(filename)), resultCode, fileStream.Length);
+                        // The MIME type comes from the requested name's extension. The length is
+                        // that of the body, from the offset on, and a 206 names its range.
+                        p.WriteSuccess(XFile.GetMimeType(Path.GetExtension(filename)), resultCode, fileStream.Length - startFromPos,
+                            resultCode == 206 ? string.Format("bytes {0}-{1}/{2}", startFromPos, fileStream.Length - 1, fileStream.Length) : null);
 
                         long count = 0;
                         int readCount;

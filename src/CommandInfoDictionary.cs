@@ -93,7 +93,8 @@ namespace RenroVik {
 
         public void SaveDefault() {
 
-            // Save
+            // Save, creating the data folder on the first save
+            Directory.CreateDirectory(Path.GetDirectoryName(DefaultFilePath));
             Save(DefaultFilePath);
 
         }

@@ -33,9 +33,10 @@ namespace RenroVik
             // Thread safety 
             lock (lockable)
             {
-                // Eviction is driven by the queue count, so re-adding an existing key enqueues it
-                // twice and can evict it early.
-                if (queue.Count == MaxItemsCount)
+                // Re-adding an existing key only replaces its value: the key keeps its one place in
+                // the queue, so it neither evicts an entry nor is evicted early.
+                bool isNewKey = !dictionary.ContainsKey(key);
+                if (isNewKey && queue.Count == MaxItemsCount)
                 {
                     TKey oldestKey = queue.Dequeue();
                     dictionary.Remove(oldestKey);
@@ -43,13 +44,17 @@ namespace RenroVik
                 // Indexer assignment replaces an existing key's value instead of throwing on
                 // duplicates.
                 dictionary[key] = value;
-                queue.Enqueue(key);
+                if (isNewKey)
+                    queue.Enqueue(key);
             }
         }
 
         public bool TryGetValue(TKey key, out TValue value)
         {
-            return dictionary.TryGetValue(key, out value);
+            lock (lockable)
+            {
+                return dictionary.TryGetValue(key, out value);
+            }
         }
     }
 }

@@ -201,12 +201,18 @@ namespace RenroVik
         {
             UserInfoDictionary userInfos = new UserInfoDictionary();
             userInfos.OpenDefaultFile();
-            new UserAccountsEditor(userInfos).ShowDialog(this);
+            using (UserAccountsEditor editor = new UserAccountsEditor(userInfos))
+            {
+                editor.ShowDialog(this);
+            }
         }
 
         private void settings_BTN_Click(object sender, EventArgs e)
         {
-            new SettingsDialog().ShowDialog(this);
+            using (SettingsDialog settings = new SettingsDialog())
+            {
+                settings.ShowDialog(this);
+            }
         }
 
         private void hide_BTN_Click(object sender, EventArgs e)

@@ -186,10 +186,10 @@ namespace RenroVik
         private bool GetRunsOnStartup()
         {
             try {
-                // CreateSubKey opens the key writable, creating it if absent. Any failure is shown
-                // and the method reports false.
-                Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(
-                @"Software\Microsoft\Windows\CurrentVersion\Run");
+                // CreateSubKey opens the key read-only, creating it if absent, and the key is closed
+                // on return. Any failure is shown and the method reports false.
+                using Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(
+                @"Software\Microsoft\Windows\CurrentVersion\Run", false);
                 string name = System.IO.Path.GetFileNameWithoutExtension(Application.ExecutablePath);
 
                 // Now determine whether the reg entry is already there
@@ -214,7 +214,7 @@ namespace RenroVik
 
         private void SetRunOnStartup(bool delete)
         {
-            Microsoft.Win32.RegistryKey key =
+            using Microsoft.Win32.RegistryKey key =
             Microsoft.Win32.Registry.LocalMachine.CreateSubKey
             (@"Software\Microsoft\Windows\CurrentVersion\Run");
             // The value name is the executable's file name without extension, so copies with the

@@ -28,7 +28,7 @@ namespace RenroVik {
 
         /// <summary>
         /// The event is reset before the first attempt and always set in finally, even when the
-        /// retry fails or the exception is rethrown.
+        /// retry fails or no retry is made.
         /// </summary>
         private void DoWork() {
             try {
@@ -36,9 +36,9 @@ namespace RenroVik {
                     _complete.Reset();
                     Work();
                 } catch (Exception) {
-                    // With retries disabled, the exception escapes on the worker thread.
+                    // With retries disabled, the failed work ends here, as a failed retry does.
                     if (this.DontRetryWorkOnFailed) {
-                        throw;
+                        return;
                     }
                     // If work fails, try one more time after delay
                     try {

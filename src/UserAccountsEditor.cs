@@ -63,7 +63,7 @@ namespace RenroVik
 			OLVListItem selectedItem = listview.SelectedItem;
 			if (selectedItem != null)
 			{
-				UserAccountEditor userAccountEditor = new UserAccountEditor((IOUserInfo)selectedItem.RowObject, UserInfos);
+				using UserAccountEditor userAccountEditor = new UserAccountEditor((IOUserInfo)selectedItem.RowObject, UserInfos);
 				Rectangle screenPos = selectedItem.GetScreenPos();
 				// Opens the editor just below the activated row rather than over it.
 				screenPos.Y += selectedItem.Bounds.Height;
@@ -108,7 +108,7 @@ namespace RenroVik
 
 		private void button1_Click(object sender, EventArgs e)
 		{
-			UserAccountEditor userAccountEditor = new UserAccountEditor(null, UserInfos);
+			using UserAccountEditor userAccountEditor = new UserAccountEditor(null, UserInfos);
 			Control control = (Control)sender;
 			Rectangle screenPos = control.GetScreenPos();
 			// Places the new-user editor just below the button that was clicked.

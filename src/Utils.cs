@@ -136,13 +136,16 @@ namespace RenroVik
                 try
                 {
                     fs = new FileStream(filePath, FileMode.Open, FileAccess.Read);
-                    var img = (Bitmap)Image.FromStream(fs);
-                    // Images already within the bounds are returned unscaled. Larger ones are
-                    // scaled to fit inside the box, keeping their aspect ratio.
-                    if (img.Width <= zize && img.Height <= zize)
-                        return img;
+                    using (var img = (Bitmap)Image.FromStream(fs))
+                    {
+                        // Images already within the bounds are returned unscaled. Larger ones are
+                        // scaled to fit inside the box, keeping their aspect ratio. Either way the
+                        // result is a copy that no longer needs the stream.
+                        if (img.Width <= zize && img.Height <= zize)
+                            return new Bitmap(img);
 
-                    return ResizeImage(img, new Size(zize, zize));
+                        return ResizeImage(img, new Size(zize, zize));
+                    }
                 }
                 finally
                 {
@@ -405,6 +408,7 @@ namespace RenroVik
             // The panel is never shown on screen. DrawToBitmap raises its Paint handler, which
             // renders the themed bar into bmp.
             panel.DrawToBitmap(bmp, new Rectangle(0, 0, bmp.Width, bmp.Height));
+            panel.Dispose();
 
             return bmp;
         }

@@ -38,17 +38,17 @@ namespace NetHelper
         }
 
         /// <summary>
-        /// Writes the status line and headers. Content-Length is written except for 206: the
-        /// caller passes the whole file's length while the body starts at the requested offset,
-        /// which it does not pass, so for 206 the body simply ends when the connection closes.
+        /// Writes the status line and headers: length is the body's, and contentRange, when given,
+        /// is written as the Content-Range header.
         /// </summary>
-        public void WriteSuccess(string contentType, int code, long length)
+        public void WriteSuccess(string contentType, int code, long length, string contentRange = null)
         {
             this.outputStream.WriteLine("HTTP/1.0 " + code + " " + GetReasonPhrase(code));
             this.outputStream.WriteLine("Content-Type: " + contentType);
-            if (code != 206)
+            this.outputStream.WriteLine("Content-Length: " + length);
+            if (contentRange != null)
             {
-                this.outputStream.WriteLine("Content-Length: " + length);
+                this.outputStream.WriteLine("Content-Range: " + contentRange);
             }
             this.outputStream.WriteLine("Connection: close");
             this.outputStream.WriteLine();

@@ -24,14 +24,19 @@ namespace RenroVik.Tests
         [Fact]
         public void SavedCommandsOpenWithEveryFieldAndAreNotPlainText()
         {
-            CommandInfoDictionary.DefaultFilePath = Path.Combine(this.dir, "missing.dat");
+            string path = Path.Combine(this.dir, "data", "this.dat");
+            CommandInfoDictionary.DefaultFilePath = path;
             CommandInfoDictionary commands = new CommandInfoDictionary();
             commands.OpenDefaultFile();
             Assert.Equal(4, commands.Count);
             commands.AddCommandInfo(new CommandInfo(Guid.NewGuid(), "Backup", "/usr/bin/rsync -a /home /backup", false, CommandInfo.DisplayNameTypes.ShowName));
 
-            string path = Path.Combine(this.dir, "commands.dat");
-            commands.Save(path);
+            // The first save creates the data folder.
+            using (Messages messages = new Messages())
+            {
+                commands.SaveDefault();
+                Assert.Empty(messages.Shown);
+            }
             Assert.DoesNotContain("rsync", Encoding.UTF8.GetString(File.ReadAllBytes(path)));
 
             CommandInfoDictionary opened = new CommandInfoDictionary();

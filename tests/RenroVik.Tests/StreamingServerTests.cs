@@ -111,6 +111,8 @@ namespace RenroVik.Tests
 
                 Tuple<string, byte[]> response = Get(server.GetUrl("127.0.0.1", this.port, this.clip, Local), "bytes=100-");
                 Assert.StartsWith("HTTP/1.0 206 ", response.Item1);
+                Assert.Contains("Content-Length: " + (this.data.Length - 100) + "\r\n", response.Item1);
+                Assert.Contains("Content-Range: bytes 100-" + (this.data.Length - 1) + "/" + this.data.Length + "\r\n", response.Item1);
                 Assert.Equal(this.data.Skip(100).ToArray(), response.Item2);
             }
             finally
