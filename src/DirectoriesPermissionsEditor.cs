@@ -105,14 +105,14 @@ namespace RenroVik
             if (info != null)
             {
                 this.allowed_TB.Lines = GetPaths(info.WhiteParts);
-                this.blocked_TB.Lines = GetPaths(info.BackParts);
+                this.blocked_TB.Lines = GetPaths(info.BlackParts);
             }
         }
 
         public void Update(IOUserInfo info)
         {
             IOUserInfo.FillPathParts(this.allowed_TB.Lines, info.WhiteParts);
-            IOUserInfo.FillPathParts(this.blocked_TB.Lines, info.BackParts);
+            IOUserInfo.FillPathParts(this.blocked_TB.Lines, info.BlackParts);
         }
 
         /// <summary>

@@ -16,7 +16,7 @@ namespace RenroVik
 			PermissionTypes.CanDownload | PermissionTypes.CanUpload | PermissionTypes.CanCreateNewFolder |
 			PermissionTypes.CanGetDirectoryContent | PermissionTypes.CanExecutePrefinedCommands;
 
-		public static readonly IOUserInfo DEFAULT = new IOUserInfo("RemoteUser", "1234", 255 + 128);
+		public static readonly IOUserInfo DEFAULT = new IOUserInfo("RemoteUser", "1234", (int)DEFAULT_REQUIRED_PERMISSIONS);
 		public class PathPartInfo
 		{
 			public PathPartInfo Parent
@@ -50,7 +50,7 @@ namespace RenroVik
 				this.Parent = parent;
 				this.Parts = new PathPartInfoDictionary(this);
 
-				this.Parts.ReadChildrean(br);
+				this.Parts.ReadChildren(br);
 			}
 
 			public void Write(EndianBinaryWriter bw)
@@ -128,7 +128,7 @@ namespace RenroVik
 			/// recursively. Any existing entries are cleared first, and with duplicate names the
 			/// last one wins.
 			/// </summary>
-			public void ReadChildrean(EndianBinaryReader br)
+			public void ReadChildren(EndianBinaryReader br)
 			{
 				this.Clear();
 
@@ -170,16 +170,16 @@ namespace RenroVik
 			}
 		}
 
-		private PathPartInfoDictionary backParts;
-		public PathPartInfoDictionary BackParts
+		private PathPartInfoDictionary blackParts;
+		public PathPartInfoDictionary BlackParts
 		{
 			get
 			{
-				return this.backParts;
+				return this.blackParts;
 			}
 			private set
 			{
-				this.backParts = value;
+				this.blackParts = value;
 			}
 		}
 
@@ -188,29 +188,29 @@ namespace RenroVik
 			: base()
 		{
 			this.WhiteParts = new PathPartInfoDictionary(null);
-			this.BackParts = new PathPartInfoDictionary(null);
+			this.BlackParts = new PathPartInfoDictionary(null);
 		}
 
 		public IOUserInfo(string userName, string password, int permissions)
 			: base(userName, password, permissions)
 		{
 			this.WhiteParts = new PathPartInfoDictionary(null);
-			this.BackParts = new PathPartInfoDictionary(null);
+			this.BlackParts = new PathPartInfoDictionary(null);
 		}
 
 		public IOUserInfo(EndianBinaryReader br, int version)
 			: base(br, version)
 		{
 			this.WhiteParts = new PathPartInfoDictionary(null);
-			this.BackParts = new PathPartInfoDictionary(null);
+			this.BlackParts = new PathPartInfoDictionary(null);
 			// Version 1 data had no commands permission, so it is granted on load. Data older than
 			// version 2 has no folder trees, which leaves the user unrestricted.
 			if (version == 1)
 				this.Permissions |= (int)PermissionTypes.CanExecutePrefinedCommands;
 			if (version >= 2)
 			{
-				this.WhiteParts.ReadChildrean(br);
-				this.BackParts.ReadChildrean(br);
+				this.WhiteParts.ReadChildren(br);
+				this.BlackParts.ReadChildren(br);
 			}
 		}
 
@@ -256,7 +256,7 @@ namespace RenroVik
 		{
 			base.Write(bw);
 			this.WhiteParts.WriteChildren(bw);
-			this.BackParts.WriteChildren(bw);
+			this.BlackParts.WriteChildren(bw);
 		}
 
 		public bool GetPermission(PermissionTypes type)
@@ -292,7 +292,7 @@ namespace RenroVik
 		/// the list. The label comes from the Description attribute and falls back to the enum
 		/// name.
 		/// </summary>
-		internal void WritePermissions2(XBigEndianBinaryWriter bw)
+		internal void WriteLabeledPermissions(XBigEndianBinaryWriter bw)
 		{
 			Type type = typeof(PermissionTypes);
 			// This cast requires the enum's underlying type to be int.
@@ -340,8 +340,8 @@ namespace RenroVik
 			}
 
 			string[] pathParts = fullpath.Split(delims, StringSplitOptions.RemoveEmptyEntries);
-			if (this.BackParts.Count > 0)
-				if (HasPath(pathParts, this.BackParts, true))
+			if (this.BlackParts.Count > 0)
+				if (HasPath(pathParts, this.BlackParts, true))
 					return false;
 
 			if (this.WhiteParts.Count > 0)
@@ -364,16 +364,16 @@ namespace RenroVik
 				if (path.Length != 0)
 				{
 					string[] pathParts = path.Split(delims, StringSplitOptions.RemoveEmptyEntries);
-					PathPartInfoDictionary petitDict = container;
+					PathPartInfoDictionary subParts = container;
 					PathPartInfo info = null;
 					foreach (var pathPart in pathParts)
 					{
-						info = petitDict.GetPartInfo(pathPart);
+						info = subParts.GetPartInfo(pathPart);
 						// A line inside a folder listed before it adds nothing.
 						if (info != null && info.Parts.Count == 0)
 							break;
-						info = petitDict.GetOrAddPartInfo(pathPart);
-						petitDict = info.Parts;
+						info = subParts.GetOrAddPartInfo(pathPart);
+						subParts = info.Parts;
 					}
 					// The listed folder drops the lines inside it that came before.
 					if (info != null)

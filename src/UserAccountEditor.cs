@@ -46,8 +46,8 @@ namespace RenroVik
             }
             else
             {
-                // New accounts start with this fixed set of permission flags.
-                this.enumEditor1.EnumValue = 0x17fL;
+                // New accounts start with the default permissions.
+                this.enumEditor1.EnumValue = (long) IOUserInfo.DEFAULT_REQUIRED_PERMISSIONS;
             }
             this.ActiveControl = this.xTextBox1;
             // This runs after InitializeComponent so it wraps the designer text, giving the label

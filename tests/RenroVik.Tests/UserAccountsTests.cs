@@ -172,11 +172,11 @@ namespace RenroVik.Tests
             IOUserInfo.FillPathParts(new string[0], user.WhiteParts);
             foreach (string[] lines in new[] { new[] { this.music, this.privateMusic }, new[] { this.privateMusic, this.music } })
             {
-                IOUserInfo.FillPathParts(lines, user.BackParts);
+                IOUserInfo.FillPathParts(lines, user.BlackParts);
                 Assert.False(user.CanSendThisFile(song));
                 Assert.True(user.CanUseDirectoryContent(data));
             }
-            IOUserInfo.FillPathParts(new[] { this.privateMusic }, user.BackParts);
+            IOUserInfo.FillPathParts(new[] { this.privateMusic }, user.BlackParts);
             Assert.True(user.CanSendThisFile(song));
             Assert.False(user.CanSendThisFile(Path.Combine(this.privateMusic, "secret.mp3")));
         }
