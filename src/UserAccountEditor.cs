@@ -23,10 +23,10 @@ namespace RenroVik
         private IContainer components;
         private UserInfoDictionary UserInfos;
         private Label label3;
-        private XSystem.Skin.XButton xButton1;
-        private XTextBox xTextBox1;
+        private XSystem.Skin.XButton directoriesPref_BTN;
+        private XTextBox userName_TB;
         private Label label1;
-        private XTextBox xTextBox2;
+        private XTextBox pass_TB;
         private Label label2;
 
         public IOUserInfo Info { get; set; }
@@ -40,8 +40,8 @@ namespace RenroVik
             this.enumEditor1.EnumType = typeof(PermissionTypes);
             if (this.Info != null)
             {
-                this.xTextBox1.Text = info.UserName;
-                this.xTextBox2.Text = info.Password;
+                this.userName_TB.Text = info.UserName;
+                this.pass_TB.Text = info.Password;
                 this.enumEditor1.EnumValue = (long) info.Permissions;
             }
             else
@@ -49,7 +49,7 @@ namespace RenroVik
                 // New accounts start with the default permissions.
                 this.enumEditor1.EnumValue = (long) IOUserInfo.DEFAULT_REQUIRED_PERMISSIONS;
             }
-            this.ActiveControl = this.xTextBox1;
+            this.ActiveControl = this.userName_TB;
             // This runs after InitializeComponent so it wraps the designer text, giving the label
             // the form's own text colour.
             this.htmlLabel1.Text = string.Format("<!DOCTYPE html><html><body><font size=2 color={0}>{1}</font></body></html>", ColorTranslator.ToHtml(this.ForeColor), this.htmlLabel1.Text);
@@ -78,14 +78,14 @@ namespace RenroVik
         private void InitializeComponent()
         {
             ComponentResourceManager manager = new ComponentResourceManager(typeof(UserAccountEditor));
-            this.xTextBox1 = new XTextBox();
+            this.userName_TB = new XTextBox();
             this.label1 = new Label();
-            this.xTextBox2 = new XTextBox();
+            this.pass_TB = new XTextBox();
             this.label2 = new Label();
             this.enumEditor1 = new EnumEditor();
             this.label3 = new Label();
             this.htmlLabel1 = new HtmlLabel();
-            this.xButton1 = new XSystem.Skin.XButton();
+            this.directoriesPref_BTN = new XSystem.Skin.XButton();
             base.SuspendLayout();
             this.okay_BTN.FlatAppearance.BorderSize = 0;
             this.okay_BTN.FlatAppearance.MouseDownBackColor = Color.Transparent;
@@ -96,38 +96,38 @@ namespace RenroVik
             this.cancel_BTN.FlatAppearance.MouseDownBackColor = Color.Transparent;
             this.cancel_BTN.FlatAppearance.MouseOverBackColor = Color.Transparent;
             this.cancel_BTN.Location = new Point(0x11d, 0);
-            this.xTextBox1.Anchor = AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
-            this.xTextBox1.CaretColor = Color.FromArgb(0x99, 0x99, 0x99);
-            this.xTextBox1.CaretWidth = 2;
-            this.xTextBox1.Cursor = Cursors.IBeam;
-            this.xTextBox1.Image = null;
-            this.xTextBox1.ImageMargin = new Padding(3);
-            this.xTextBox1.Location = new Point(0x73, 12);
-            this.xTextBox1.MaxLength = 0x7fffffff;
-            this.xTextBox1.Name = "userName_TB";
-            this.xTextBox1.Padding = new Padding(4);
-            this.xTextBox1.Size = new Size(0xda, 0x15);
-            this.xTextBox1.TabIndex = 0;
+            this.userName_TB.Anchor = AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
+            this.userName_TB.CaretColor = Color.FromArgb(0x99, 0x99, 0x99);
+            this.userName_TB.CaretWidth = 2;
+            this.userName_TB.Cursor = Cursors.IBeam;
+            this.userName_TB.Image = null;
+            this.userName_TB.ImageMargin = new Padding(3);
+            this.userName_TB.Location = new Point(0x73, 12);
+            this.userName_TB.MaxLength = 0x7fffffff;
+            this.userName_TB.Name = "userName_TB";
+            this.userName_TB.Padding = new Padding(4);
+            this.userName_TB.Size = new Size(0xda, 0x15);
+            this.userName_TB.TabIndex = 0;
             this.label1.AutoSize = true;
             this.label1.Location = new Point(12, 0x10);
             this.label1.Name = "label1";
             this.label1.Size = new Size(60, 13);
             this.label1.TabIndex = 0x7d1;
             this.label1.Text = "Username";
-            this.xTextBox2.Anchor = AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
-            this.xTextBox2.CaretColor = Color.FromArgb(0x99, 0x99, 0x99);
-            this.xTextBox2.CaretWidth = 2;
-            this.xTextBox2.Cursor = Cursors.IBeam;
-            this.xTextBox2.Image = null;
-            this.xTextBox2.ImageMargin = new Padding(3);
-            this.xTextBox2.Location = new Point(0x73, 0x27);
-            this.xTextBox2.MaxLength = 0x7fffffff;
-            this.xTextBox2.Name = "pass_TB";
-            this.xTextBox2.Padding = new Padding(4);
-            this.xTextBox2.PasswordChar = '●';
-            this.xTextBox2.Size = new Size(0xda, 0x15);
-            this.xTextBox2.TabIndex = 1;
-            this.xTextBox2.UseSystemPasswordChar = true;
+            this.pass_TB.Anchor = AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
+            this.pass_TB.CaretColor = Color.FromArgb(0x99, 0x99, 0x99);
+            this.pass_TB.CaretWidth = 2;
+            this.pass_TB.Cursor = Cursors.IBeam;
+            this.pass_TB.Image = null;
+            this.pass_TB.ImageMargin = new Padding(3);
+            this.pass_TB.Location = new Point(0x73, 0x27);
+            this.pass_TB.MaxLength = 0x7fffffff;
+            this.pass_TB.Name = "pass_TB";
+            this.pass_TB.Padding = new Padding(4);
+            this.pass_TB.PasswordChar = '●';
+            this.pass_TB.Size = new Size(0xda, 0x15);
+            this.pass_TB.TabIndex = 1;
+            this.pass_TB.UseSystemPasswordChar = true;
             this.label2.AutoSize = true;
             this.label2.Location = new Point(12, 0x2b);
             this.label2.Name = "label2";
@@ -162,52 +162,52 @@ namespace RenroVik
             this.htmlLabel1.TabIndex = 0x7d9;
             this.htmlLabel1.Text = "Learn more about permissions <a href=\"http://docs.example/Server:_Permissions\">here</a>";
             this.htmlLabel1.AnchorClicked += new GEventHandler(this.htmlLabel1_AnchorClicked);
-            this.xButton1.AutoSize = true;
-            this.xButton1.BorderColor = Color.FromArgb(0x1a, 0x1a, 0x1a);
-            this.xButton1.CornersInfo = new XSystem.Drawing.CornersInfo(5f);
-            this.xButton1.FlatAppearance.BorderSize = 0;
-            this.xButton1.FlatAppearance.MouseDownBackColor = Color.Transparent;
-            this.xButton1.FlatAppearance.MouseOverBackColor = Color.Transparent;
-            this.xButton1.FlatStyle = FlatStyle.Flat;
-            this.xButton1.ForeColor = Color.FromArgb(0x1a, 0x1a, 0x1a);
-            this.xButton1.Image = null;
-            this.xButton1.ImageHover = (Image) manager.GetObject("xButton1.ImageHover");
-            this.xButton1.ImageNormal = (Image) manager.GetObject("xButton1.ImageNormal");
-            this.xButton1.ImagePressed = (Image) manager.GetObject("xButton1.ImagePressed");
-            this.xButton1.Location = new Point(0x73, 0xdb);
-            this.xButton1.Name = "directoriesPref_BTN";
-            this.xButton1.ShowBorder = true;
-            this.xButton1.Size = new Size(0xce, 0x17);
-            this.xButton1.TabIndex = 0x7da;
-            this.xButton1.Text = "Advanced Permissions";
-            this.xButton1.TImage = (Image) manager.GetObject("xButton1.TImage");
-            this.xButton1.UseVisualStyleBackColor = true;
-            this.xButton1.Click += new EventHandler(this.xButton1_Click);
+            this.directoriesPref_BTN.AutoSize = true;
+            this.directoriesPref_BTN.BorderColor = Color.FromArgb(0x1a, 0x1a, 0x1a);
+            this.directoriesPref_BTN.CornersInfo = new XSystem.Drawing.CornersInfo(5f);
+            this.directoriesPref_BTN.FlatAppearance.BorderSize = 0;
+            this.directoriesPref_BTN.FlatAppearance.MouseDownBackColor = Color.Transparent;
+            this.directoriesPref_BTN.FlatAppearance.MouseOverBackColor = Color.Transparent;
+            this.directoriesPref_BTN.FlatStyle = FlatStyle.Flat;
+            this.directoriesPref_BTN.ForeColor = Color.FromArgb(0x1a, 0x1a, 0x1a);
+            this.directoriesPref_BTN.Image = null;
+            this.directoriesPref_BTN.ImageHover = (Image) manager.GetObject("directoriesPref_BTN.ImageHover");
+            this.directoriesPref_BTN.ImageNormal = (Image) manager.GetObject("directoriesPref_BTN.ImageNormal");
+            this.directoriesPref_BTN.ImagePressed = (Image) manager.GetObject("directoriesPref_BTN.ImagePressed");
+            this.directoriesPref_BTN.Location = new Point(0x73, 0xdb);
+            this.directoriesPref_BTN.Name = "directoriesPref_BTN";
+            this.directoriesPref_BTN.ShowBorder = true;
+            this.directoriesPref_BTN.Size = new Size(0xce, 0x17);
+            this.directoriesPref_BTN.TabIndex = 0x7da;
+            this.directoriesPref_BTN.Text = "Advanced Permissions";
+            this.directoriesPref_BTN.TImage = (Image) manager.GetObject("directoriesPref_BTN.TImage");
+            this.directoriesPref_BTN.UseVisualStyleBackColor = true;
+            this.directoriesPref_BTN.Click += new EventHandler(this.directoriesPref_BTN_Click);
             base.ClientSize = new Size(0x159, 0x13a);
-            base.Controls.Add(this.xButton1);
+            base.Controls.Add(this.directoriesPref_BTN);
             base.Controls.Add(this.htmlLabel1);
             base.Controls.Add(this.label3);
             base.Controls.Add(this.enumEditor1);
-            base.Controls.Add(this.xTextBox2);
+            base.Controls.Add(this.pass_TB);
             base.Controls.Add(this.label2);
-            base.Controls.Add(this.xTextBox1);
+            base.Controls.Add(this.userName_TB);
             base.Controls.Add(this.label1);
             base.Name = "UserAccountEditor";
             base.Controls.SetChildIndex(this.label1, 0);
-            base.Controls.SetChildIndex(this.xTextBox1, 0);
+            base.Controls.SetChildIndex(this.userName_TB, 0);
             base.Controls.SetChildIndex(this.label2, 0);
-            base.Controls.SetChildIndex(this.xTextBox2, 0);
+            base.Controls.SetChildIndex(this.pass_TB, 0);
             base.Controls.SetChildIndex(this.enumEditor1, 0);
             base.Controls.SetChildIndex(this.label3, 0);
             base.Controls.SetChildIndex(this.htmlLabel1, 0);
-            base.Controls.SetChildIndex(this.xButton1, 0);
+            base.Controls.SetChildIndex(this.directoriesPref_BTN, 0);
             base.ResumeLayout(false);
             base.PerformLayout();
         }
 
         private void okay_BTN_Click(object sender, EventArgs e)
         {
-            string userName = this.xTextBox1.Text.Trim();
+            string userName = this.userName_TB.Text.Trim();
             // Because the name is trimmed first, a name of only spaces is rejected.
             if (string.IsNullOrEmpty(userName) || (userName.Length == 0))
             {
@@ -239,7 +239,7 @@ namespace RenroVik
                     this.Info = new IOUserInfo();
                 }
                 this.Info.UserName = userName;
-                this.Info.Password = this.xTextBox2.Text;
+                this.Info.Password = this.pass_TB.Text;
                 this.Info.Permissions = (int) this.enumEditor1.EnumValue;
                 this.UserInfos.AddUserInfo(this.Info);
                 // Folder permissions are applied only if the advanced editor was opened.
@@ -254,10 +254,10 @@ namespace RenroVik
         private void OnEnumValueChanged()
         {
             // The advanced button is shown only while directory listing is allowed.
-            this.xButton1.Visible = IOUserInfo.GetPermission((int) this.enumEditor1.EnumValue, PermissionTypes.CanGetDirectoryContent);
+            this.directoriesPref_BTN.Visible = IOUserInfo.GetPermission((int) this.enumEditor1.EnumValue, PermissionTypes.CanGetDirectoryContent);
         }
 
-        private void xButton1_Click(object sender, EventArgs e)
+        private void directoriesPref_BTN_Click(object sender, EventArgs e)
         {
             if (this.directoriesPermEditor == null)
             {

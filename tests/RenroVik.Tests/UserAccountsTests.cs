@@ -34,8 +34,8 @@ namespace RenroVik.Tests
         private static UserAccountEditor NewEditor(IOUserInfo info, UserInfoDictionary users, string name, string password)
         {
             UserAccountEditor editor = new UserAccountEditor(info, users);
-            Ui.Get<XTextBox>(editor, "xTextBox1").Text = name;
-            Ui.Get<XTextBox>(editor, "xTextBox2").Text = password;
+            Ui.Get<XTextBox>(editor, "userName_TB").Text = name;
+            Ui.Get<XTextBox>(editor, "pass_TB").Text = password;
             editor.Show();
             return editor;
         }
@@ -58,8 +58,8 @@ namespace RenroVik.Tests
                 {
                     Ui.WhenShown<UserAccountEditor>(editor =>
                     {
-                        Ui.Get<XTextBox>(editor, "xTextBox1").Text = name;
-                        Ui.Get<XTextBox>(editor, "xTextBox2").Text = "pw-" + name;
+                        Ui.Get<XTextBox>(editor, "userName_TB").Text = name;
+                        Ui.Get<XTextBox>(editor, "pass_TB").Text = "pw-" + name;
                         editor.okay_BTN.PerformClick();
                     });
                     Ui.Click(accounts, "button1");
@@ -70,8 +70,8 @@ namespace RenroVik.Tests
                 list.SelectedIndex = users.Values.ToList().FindIndex(u => u.UserName == "alice");
                 Ui.WhenShown<UserAccountEditor>(editor =>
                 {
-                    Ui.Get<XTextBox>(editor, "xTextBox1").Text = "carol";
-                    Ui.Get<XTextBox>(editor, "xTextBox2").Text = "secret";
+                    Ui.Get<XTextBox>(editor, "userName_TB").Text = "carol";
+                    Ui.Get<XTextBox>(editor, "pass_TB").Text = "secret";
                     editor.okay_BTN.PerformClick();
                 });
                 Ui.Call(accounts, "listview_ItemActivate", list, EventArgs.Empty);
@@ -117,7 +117,7 @@ namespace RenroVik.Tests
             users.AddUserInfo(user);
             UserAccountEditor editor = NewEditor(user, users, "dave", "d");
             EnumEditor permissions = Ui.Get<EnumEditor>(editor, "enumEditor1");
-            Button advanced = Ui.Get<Button>(editor, "xButton1");
+            Button advanced = Ui.Get<Button>(editor, "directoriesPref_BTN");
             permissions.EnumValue = 383 & ~(int)PermissionTypes.CanGetDirectoryContent;
             Assert.False(advanced.Visible);
             permissions.EnumValue = 383;
