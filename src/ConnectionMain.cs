@@ -29,9 +29,6 @@ public class ConnectionMain : Form
 		base.Dispose(disposing);
 	}
 
-	/// <summary>
-	/// Each port box's Maximum is built from decimal bits {65535,0,0,0}, which is 65535.
-	/// </summary>
 	private void InitializeComponent()
 	{
 		components = new Container();
@@ -70,27 +67,21 @@ public class ConnectionMain : Form
 		label2.Size = new Size(87, 13);
 		label2.TabIndex = 2;
 		label2.Text = "File Trans. Port";
-		NumericUpDown numericUpDown = numericUpDown1;
 		numericUpDown1.Anchor = (AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right);
 		numericUpDown1.BackColor = Color.White;
 		numericUpDown1.Font = new Font("Microsoft Sans Serif", 15.75f, FontStyle.Bold);
 		numericUpDown1.ForeColor = Color.Black;
 		numericUpDown1.Location = new Point(16, 85);
-		int[] array = new int[4];
-		array[0] = 65535;
-		numericUpDown.Maximum = new decimal(array);
+		numericUpDown1.Maximum = new decimal(new int[] { 65535, 0, 0, 0 });
 		numericUpDown1.Name = "numericUpDown1";
 		numericUpDown1.Size = new Size(256, 31);
 		numericUpDown1.TabIndex = 1;
-		NumericUpDown fileTransferUpDown = this.numericUpDown2;
 		this.numericUpDown2.Anchor = (AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right);
 		this.numericUpDown2.BackColor = Color.White;
 		this.numericUpDown2.Font = new Font("Microsoft Sans Serif", 15.75f, FontStyle.Bold);
 		this.numericUpDown2.ForeColor = Color.Black;
 		this.numericUpDown2.Location = new Point(16, 136);
-		int[] array2 = new int[4];
-		array2[0] = 65535;
-		fileTransferUpDown.Maximum = new decimal(array2);
+		this.numericUpDown2.Maximum = new decimal(new int[] { 65535, 0, 0, 0 });
 		this.numericUpDown2.Name = "numericUpDown2";
 		this.numericUpDown2.Size = new Size(256, 31);
 		this.numericUpDown2.TabIndex = 3;
@@ -125,15 +116,12 @@ public class ConnectionMain : Form
 		relistIPs_ll.LinkClicked += relistIPs_ll_LinkClicked;
 		timer1.Interval = 2000;
 		timer1.Tick += timer1_Tick;
-		NumericUpDown videoStreamUpDown = this.numericUpDown3;
 		this.numericUpDown3.Anchor = (AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right);
 		this.numericUpDown3.BackColor = Color.White;
 		this.numericUpDown3.Font = new Font("Microsoft Sans Serif", 15.75f, FontStyle.Bold);
 		this.numericUpDown3.ForeColor = Color.Black;
 		this.numericUpDown3.Location = new Point(16, 187);
-		int[] array3 = new int[4];
-		array3[0] = 65535;
-		videoStreamUpDown.Maximum = new decimal(array3);
+		this.numericUpDown3.Maximum = new decimal(new int[] { 65535, 0, 0, 0 });
 		this.numericUpDown3.Name = "numericUpDown3";
 		this.numericUpDown3.Size = new Size(256, 31);
 		this.numericUpDown3.TabIndex = 10;
@@ -195,8 +183,7 @@ public class ConnectionMain : Form
 					where ip.AddressFamily == AddressFamily.InterNetwork && !IPAddress.IsLoopback(ip)
 					select ip)
 				{
-					string ip2 = item.ToString();
-					list.Add(ip2);
+					list.Add(item.ToString());
 				}
 				comboBox1.DataSource = list;
 				comboBox1.DropDownStyle = ComboBoxStyle.DropDownList;
@@ -252,11 +239,11 @@ public class ConnectionMain : Form
 		}
 		else
 		{
-			int num = (int)numericUpDown1.Value;
-			int num2 = (int)numericUpDown2.Value;
-			int num3 = (int)numericUpDown3.Value;
+			int port = (int)numericUpDown1.Value;
+			int fileTransferPort = (int)numericUpDown2.Value;
+			int videoStreamPort = (int)numericUpDown3.Value;
 			// The three ports must be pairwise distinct before the system-wide check runs.
-			if (num == num2 || num == num3 || num2 == num3)
+			if (port == fileTransferPort || port == videoStreamPort || fileTransferPort == videoStreamPort)
 			{
 				CoreTools.ShowInfo("You have selected ports that overlap. Please select a different set of ports.");
 			}
@@ -265,15 +252,15 @@ public class ConnectionMain : Form
 				try
 				{
 					Dictionary<int, string> acquiredPorts = GetAcquiredPorts();
-					if (!CanContinue(acquiredPorts, num))
+					if (!CanContinue(acquiredPorts, port))
 					{
 						return;
                     }
-                    if (!CanContinue(acquiredPorts, num2))
+                    if (!CanContinue(acquiredPorts, fileTransferPort))
                     {
                         return;
                     }
-					if (!CanContinue(acquiredPorts, num3))
+					if (!CanContinue(acquiredPorts, videoStreamPort))
 					{
 						return;
 					}
@@ -282,9 +269,9 @@ public class ConnectionMain : Form
 				{
 					CoreTools.ShowError(e2);
 				}
-				Settings.Default.Port = num;
-				Settings.Default.FileTransferPort = num2;
-				Settings.Default.VideoStreamPort = num3;
+				Settings.Default.Port = port;
+				Settings.Default.FileTransferPort = fileTransferPort;
+				Settings.Default.VideoStreamPort = videoStreamPort;
 				Settings.Default.LastIP = comboBox1.SelectedItem.ToString();
 				Settings.Default.Save();
 				base.DialogResult = DialogResult.OK;
@@ -305,17 +292,17 @@ public class ConnectionMain : Form
 	private static Dictionary<int, string> GetAcquiredPorts()
 	{
 		Dictionary<int, string> dictionary = new Dictionary<int, string>();
-		foreach (TcpRow extendedTcpTable in ManagedIpHelper.GetExtendedTcpTable(true))
+		foreach (TcpRow tcpRow in ManagedIpHelper.GetExtendedTcpTable(true))
 		{
 			try
 			{
-				string processName = Process.GetProcessById(extendedTcpTable.ProcessId).ProcessName;
+				string processName = Process.GetProcessById(tcpRow.ProcessId).ProcessName;
 				// Rows whose owning process has exited or can't be opened throw here and are
 				// skipped. Ports owned by "System" never count as taken.
 				if (!processName.Equals("System", StringComparison.OrdinalIgnoreCase))
 				{
 					// If several rows share a local port, the last process name read wins.
-					dictionary[extendedTcpTable.LocalEndPoint.Port] = processName;
+					dictionary[tcpRow.LocalEndPoint.Port] = processName;
 				}
 			}
 			catch (Exception)
@@ -331,11 +318,11 @@ public class ConnectionMain : Form
 		{
 			return;
 		}
-		int num = FillIPs();
+		int count = FillIPs();
 		// Blocks refreshes until the 2000 ms timer fires; for example, 3 results read "Refreshed 3
 		// IP addresses found."
 		CanRefresh = false;
-		relistIPs_ll.Text = string.Format("Refreshed {0} IP address{1} found.", num, (num > 1) ? "es" : "");
+		relistIPs_ll.Text = string.Format("Refreshed {0} IP address{1} found.", count, (count > 1) ? "es" : "");
 		relistIPs_ll.Image = null;
 		timer1.Start();
 	}
