@@ -160,7 +160,7 @@ namespace RenroVik
             if(GetRunsOnStartup()) {
                 this.enumEditor1.Enabled = this.checkGroupBox1.Checked = true;
                 // Set after Checked so the stored type is what the editor ends up showing.
-                this.enumEditor1.EnumValue = (int)Properties.Settings.Default.StartupType;
+                this.enumEditor1.EnumValue = Properties.Settings.Default.StartupType;
             }
             else {
                 this.enumEditor1.Enabled = this.checkGroupBox1.Checked = false;
@@ -246,10 +246,6 @@ namespace RenroVik
                 }
                 Properties.Settings.Default.Confirm2WeekUpdateResult = result;
 
-                Microsoft.Win32.RegistryKey key =
-                Microsoft.Win32.Registry.LocalMachine.CreateSubKey
-                (@"Software\Microsoft\Windows\CurrentVersion\Run");
-                string name = System.IO.Path.GetFileNameWithoutExtension(Application.ExecutablePath);
                 // If a registry step throws, StartupType keeps its earlier value while the other
                 // settings are still saved below.
                 if(this.checkGroupBox1.Checked) {
@@ -259,7 +255,7 @@ namespace RenroVik
                 else {
                     //- Remove startup
                     SetRunOnStartup(true);
-                    Properties.Settings.Default.StartupType = 0;
+                    Properties.Settings.Default.StartupType = (int)StartupTypes.None;
                 }
             }
             catch(Exception ex) {
@@ -271,10 +267,10 @@ namespace RenroVik
         private void checkGroupBox1_CheckedChanged(object sender, EventArgs e)
         {
             this.enumEditor1.Enabled = this.checkGroupBox1.Checked;
-            // Zero is what closing stores when startup is off, so an enabled editor is moved to
-            // mode 1.
-            if(this.enumEditor1.Enabled && this.enumEditor1.EnumValue == 0) {
-                this.enumEditor1.EnumValue = 1;
+            // None is what closing stores when startup is off, so an enabled editor is moved to
+            // Normal.
+            if(this.enumEditor1.Enabled && this.enumEditor1.EnumValue == (int)StartupTypes.None) {
+                this.enumEditor1.EnumValue = (int)StartupTypes.Normal;
             }
         }
     }

@@ -96,7 +96,7 @@ namespace RenroVik
                     // CompareTo uses the current culture, not ordinal order.
                     if (c1IsLetter && c2IsLetter)
                     {
-                        result = (char.ToUpper(c1).ToString() as string).CompareTo(char.ToUpper(c2).ToString());  
+                        result = char.ToUpper(c1).ToString().CompareTo(char.ToUpper(c2).ToString());  
                         if (result != 0)
                             return result;
                     }
