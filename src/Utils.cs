@@ -93,7 +93,7 @@ namespace RenroVik
             }
             // FindExecutable reports failure with values of 32 or less. An empty result makes
             // GetProgramInfo return null.
-            if (retVal < (long)32)//it's an error code
+            if (retVal < 32)//it's an error code
                 return string.Empty;
             return sb.ToString();
         }
@@ -123,9 +123,9 @@ namespace RenroVik
         {
             // The default size is 32 pixels. Otherwise the IconsSizes value itself is used as the
             // pixel edge.
-            int zize = 32;
+            int edge = (int)IconsSizes.Normal;
             if (size != IconsSizes.Default)
-                zize = (short)size;
+                edge = (short)size;
 
             string ext = Path.GetExtension(filePath).Trim('.');
             // The comparison is case-sensitive, so ".JPG" files go through ImageExtractor instead
@@ -141,10 +141,10 @@ namespace RenroVik
                         // Images already within the bounds are returned unscaled. Larger ones are
                         // scaled to fit inside the box, keeping their aspect ratio. Either way the
                         // result is a copy that no longer needs the stream.
-                        if (img.Width <= zize && img.Height <= zize)
+                        if (img.Width <= edge && img.Height <= edge)
                             return new Bitmap(img);
 
-                        return ResizeImage(img, new Size(zize, zize));
+                        return ResizeImage(img, new Size(edge, edge));
                     }
                 }
                 finally
@@ -154,7 +154,7 @@ namespace RenroVik
                 }
             }
             else
-                return ImageExtractor.ExtractImage(filePath, new Size(zize, zize), preserveAspectRatio: true);
+                return ImageExtractor.ExtractImage(filePath, new Size(edge, edge), preserveAspectRatio: true);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -371,14 +371,14 @@ namespace RenroVik
 
             try
             {
-                int fctColor = 4;
+                int colorID = 4;
                 float percentage = GetPercentage(freeSpace, totalSpace);
                 // The renderer draws the used part as 100 minus the free percentage. Below 9.5%
                 // free, the fill switches to state 2 instead of 4.
                 if (percentage < 9.5F)
-                    fctColor = 2;
+                    colorID = 2;
 
-                return RenderProgressImage1(percentage, fctColor);
+                return RenderProgressImage(percentage, colorID);
             }
             catch (Exception ex)
             {
@@ -388,7 +388,7 @@ namespace RenroVik
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        static Bitmap RenderProgressImage1(float percentage, int colorID)
+        static Bitmap RenderProgressImage(float percentage, int colorID)
         {
             var bmp = new Bitmap(156, 13);
 
@@ -624,7 +624,7 @@ namespace RenroVik
             public uint nFileSizeLow;
             public uint dwReserved0;
             public uint dwReserved1;
-            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 260/*MAX_PATH*/)]
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = MAX_PATH)]
             public string cFileName;
             [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 14)]
             public string cAlternateFileName;
@@ -663,9 +663,7 @@ namespace RenroVik
             if (isDirectory)
                 throw new NotImplementedException();
 
-            var faFullPath = ((FileInfo)fsi).DirectoryName;
-
-            var fullPath = faFullPath;
+            var dirPath = ((FileInfo)fsi).DirectoryName;
 
             IntHolder holder;
 
@@ -674,15 +672,15 @@ namespace RenroVik
             // searches in different folders do not block each other.
             lock (PathSearchLockingObject)
             {
-                if (!SEARCHING_FULL_PATHS.TryGetValue(fullPath, out holder))
-                    holder = SEARCHING_FULL_PATHS[fullPath] = new IntHolder();
+                if (!SEARCHING_FULL_PATHS.TryGetValue(dirPath, out holder))
+                    holder = SEARCHING_FULL_PATHS[dirPath] = new IntHolder();
                 holder.Count += 1;
             }
 
             try
             {
-                var faName = Path.GetFileNameWithoutExtension(fsi.Name);
-                var faExt = fsi.Extension;
+                var name = Path.GetFileNameWithoutExtension(fsi.Name);
+                var extension = fsi.Extension;
 
                 // Checking Exists and creating the file must happen under the same lock. Otherwise
                 // two callers could both see "name (2)" as free and both return it.
@@ -690,20 +688,20 @@ namespace RenroVik
                 {
                     for (int f = 2; f <= maxCount; f++)
                     {
-                        var nfsi = new FileInfo(Path.Combine(faFullPath, $"{faName} ({f}){faExt}"));
+                        var candidate = new FileInfo(Path.Combine(dirPath, $"{name} ({f}){extension}"));
 
-                        if (!nfsi.Exists)
+                        if (!candidate.Exists)
                         {
                             try
                             {
                                 // An empty file is created at once to reserve the name before the
                                 // lock is released. A failed create is ignored and the name is
                                 // still returned.
-                                nfsi.Create().Close();
+                                candidate.Create().Close();
                             }
                             catch (Exception) { }
 
-                            return nfsi;
+                            return candidate;
                         }
                     }
 
@@ -715,17 +713,17 @@ namespace RenroVik
                         if (f > 0)
                             Thread.Sleep(10);
                         var ticks = DateTime.Now.Ticks;
-                        var nfsi = new FileInfo(Path.Combine(faFullPath, $"{faName} ({ticks}){faExt}"));
+                        var candidate = new FileInfo(Path.Combine(dirPath, $"{name} ({ticks}){extension}"));
 
-                        if (!nfsi.Exists)
+                        if (!candidate.Exists)
                         {
                             try
                             {
-                                nfsi.Create().Close();
+                                candidate.Create().Close();
                             }
                             catch (Exception) { }
 
-                            return nfsi;
+                            return candidate;
                         }
                     }
                 }
@@ -740,7 +738,7 @@ namespace RenroVik
                     holder.Count -= 1;
 
                     if (holder.Count == 0)
-                        SEARCHING_FULL_PATHS.Remove(fullPath);
+                        SEARCHING_FULL_PATHS.Remove(dirPath);
                 }
             }
 
