@@ -33,7 +33,7 @@ namespace RenroVik
 
             public ServerDirectoryInfo()
             {
-                this.AllowedIPs = new System.Collections.Generic.Dictionary<IPAddress, bool>();
+                this.AllowedIPs = new Dictionary<IPAddress, bool>();
             }
 
             internal void AddIP(IPAddress address)
@@ -245,11 +245,11 @@ namespace RenroVik
                     if (p.httpHeaders.ContainsKey("Range"))
                     {
                         // bytes=0-
-                        var fff = p.httpHeaders["Range"].Split('=');
-                        if (fff.Length > 1)
+                        var rangeParts = p.httpHeaders["Range"].Split('=');
+                        if (rangeParts.Length > 1)
                         {
                             long value;
-                            if (long.TryParse(fff[1].Split('-')[0], out value))
+                            if (long.TryParse(rangeParts[1].Split('-')[0], out value))
                             {
                                 startFromPos = value;
                             }

@@ -21,7 +21,7 @@ namespace RenroVik
         /// <summary>
         /// Exception objects are not XML-serializable; ExceptionDetails carries their text instead.
         /// </summary>
-        private Exception m_exceptioInfo;
+        private Exception m_exceptionInfo;
 
         #endregion Members
 
@@ -98,8 +98,8 @@ namespace RenroVik
         [XmlIgnore]
         public Exception ExceptionInfo
         {
-            get { return m_exceptioInfo; }
-            set { m_exceptioInfo = value; }
+            get { return m_exceptionInfo; }
+            set { m_exceptionInfo = value; }
         }
 
         /// <summary>

@@ -116,12 +116,12 @@ namespace RenroVik {
                 }
 
                 // Write file
-                byte[] hideBytes = BCCypher.Encrypt(stream.ToArray());
+                byte[] encryptedBytes = BCCypher.Encrypt(stream.ToArray());
                 stream.Close();
                 // If encryption returns null, nothing is written and the existing file is left as
                 // it was.
-                if (hideBytes != null) {
-                    File.WriteAllBytes(filePath, hideBytes);
+                if (encryptedBytes != null) {
+                    File.WriteAllBytes(filePath, encryptedBytes);
                 }
 
             } catch (Exception e) {

@@ -188,13 +188,13 @@ namespace RenroVik
 
         protected override void OnPaint(PaintEventArgs e)
         {
-            var p1 = this.ClientRectangle;
+            var border = this.ClientRectangle;
             // DrawRectangle covers Width+1 by Height+1 pixels, so shrinking by one keeps the right
             // and bottom border lines inside the client area.
-            p1.Width--;
-            p1.Height--;
+            border.Width--;
+            border.Height--;
             var pen = new Pen(Color.FromArgb(26, 26, 26)); 
-            e.Graphics.DrawRectangle(pen, p1);
+            e.Graphics.DrawRectangle(pen, border);
             pen.Dispose(); 
             base.OnPaint(e);
         }

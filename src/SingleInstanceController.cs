@@ -22,7 +22,7 @@ namespace RenroVik
             try
             {
                 // When set, start-up is abandoned and the app closes.
-                bool flag = false;
+                bool isStartAbandoned = false;
                 if (!Properties.Settings.Default.HasAcceptedEula)
                 {
                     DialogResult choice = new EulaDialog().ShowDialog();
@@ -35,10 +35,10 @@ namespace RenroVik
                     }
                     else
                     {
-                        flag = true;
+                        isStartAbandoned = true;
                     }
                 }
-                if (!flag)
+                if (!isStartAbandoned)
                 {
                     StartupTypes startupType = Utils.GetStartupType();
                     // Connection setup is asked for only on a normal or default start.
@@ -48,14 +48,14 @@ namespace RenroVik
                         {
                             if (DialogResult.OK != connection.ShowDialog())
                             {
-                                flag = true;
+                                isStartAbandoned = true;
                             }
                         }
                     }
                 }
                 // MainForm must always be set, so an abandoned start gets a hidden form that
                 // closes itself.
-                if (flag)
+                if (isStartAbandoned)
                 {
                     this.SetEmptyForm();
                 }

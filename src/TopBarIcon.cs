@@ -8,7 +8,7 @@ namespace RenroVik  {
       public class TopBarIcon  {
 
             private string _path;
-        private bool _IsDirectory;
+        private bool _isDirectory;
         private FileSystemInfo _fileSystemInfo;
 
 
@@ -28,10 +28,10 @@ namespace RenroVik  {
         public bool IsDirectory
         {
             get {
-                return this._IsDirectory;
+                return this._isDirectory;
             }
             set {
-                this._IsDirectory = value;
+                this._isDirectory = value;
             }
         }
 
